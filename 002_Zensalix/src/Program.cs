@@ -8,7 +8,7 @@ namespace Zensalix {
         {
 
             // Store the working directory first, so later paths resolve against it.
-            Config.DIRCURRENT = System.Environment.CurrentDirectory;
+            Config.DIRCURRENT = System.Environment.CurrentDirectory + "/";
 
             // The archive extension and key must be set before anything loads archived data, or
             // those loads cannot open the encrypted archives.

@@ -1,6 +1,5 @@
 using System;
 using DxLibDLL;
-using Settings;
 
 
 namespace Zensalix

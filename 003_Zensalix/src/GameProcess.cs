@@ -1,5 +1,4 @@
 using DxLibDLL;
-using Settings;
 
 namespace Zensalix
 {

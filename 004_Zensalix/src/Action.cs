@@ -571,7 +571,7 @@ namespace Zensalix
                 }
             }
 
-            Help.SetHelp(Config.HELPTYPE.ACTION);
+            Help.SetHelp(Config.HELPTYPE.GAME);
             Config.IsTimeStop = false;
             Config.IsPause = false;
             // After a game over the stage music is restored to what it was at stage start.
@@ -1958,7 +1958,7 @@ namespace Zensalix
         private void RunSelect()
         {
             Select.Run();
-            if (Select.selectmode == Config.SELECTMODE.CONTINUE)
+            if (Select.selectmode == Config.SELECTMODE.LoadSave)
             {
                 if (!Select.isinitloaddata)
                 {
@@ -2236,7 +2236,7 @@ namespace Zensalix
                         {
                             status.SetVisible(true);
                             Message.EndMessage();
-                            Help.SetHelp(Config.HELPTYPE.ACTION);
+                            Help.SetHelp(Config.HELPTYPE.GAME);
                             // When the message did not end in a map change, a 50-frame wait
                             // follows before play resumes.
                             if (DataSet.mapfilename == DataSet.mapfilenamepre || !Config.IsForceChangeMap)
@@ -2362,7 +2362,7 @@ namespace Zensalix
                     }
                     if (Message.ismessagefinished)
                     {
-                        Help.SetHelp(Config.HELPTYPE.ACTION);
+                        Help.SetHelp(Config.HELPTYPE.GAME);
                         SetEvent("care");
                         // 18446744073709551599 is ulong.MaxValue minus 16. Adding the 16 per frame
                         // below therefore can never wrap, so the play time saturates at
@@ -3533,7 +3533,7 @@ namespace Zensalix
                             {
                                 SetBullet((GameObject3D)target, null, param[2], param[3], Common.GetRadian(param[4]), param[0], this.bulletenemies, DataSet.GetGraph((int)-param[1]), DataSet.GetPattern((int)param[5]), DataSet.GetSound((int)param[6]), DataSet.GetSound((int)param[7]));
                             }
-                            ((GameObject3D)this.bulletenemies[this.bulletenemies.Count - 1]).ischara = param[8] == 1;
+                            if (param[1] > 0) ((GameObject3D)this.bulletenemies[this.bulletenemies.Count - 1]).ischara = param[8] == 1;
                             this.bulletenemies[this.bulletenemies.Count - 1].isnoover = param[9] == 1;
                             // Unless the bullet ignores blocks, it starts on the same block its
                             // host stands on.
@@ -4451,7 +4451,7 @@ namespace Zensalix
             bool isnottarget = false;
             if (target != null)
             {
-                if (target.type != GameObject.objtype.BULLET)
+                if (target.type != GameObject.objtype.bullet)
                 {
                     // A dash target that is neither a bullet nor a live enemy counts as none, and
                     // the dash runs at full speed.
@@ -4657,7 +4657,7 @@ namespace Zensalix
             }
             if (Config.IsImokon)
             {
-                if (target.type != GameObject.objtype.BULLET)
+                if (target.type != GameObject.objtype.bullet)
                     this.SetNumericEnemy(this.status.AttackValue, bullet, target);
                 if (bullet.issword)
                 {
@@ -4767,7 +4767,7 @@ namespace Zensalix
         /// <param name="bullet"></param>
         private void SetBullet(GameObject3D host, GameObject target, float addx, float addy, float addradz, float power, List<GameObject> bullets, GameObject bullet, List<string[]> patterns, int sestart, int seend)
         {
-            bullet.type = GameObject.objtype.BULLET;
+            bullet.type = GameObject.objtype.bullet;
             bullet.isnocamera = true;
             bullet.isautovelocity = true;
             #region 飛ばす位置の調整
@@ -5199,7 +5199,7 @@ namespace Zensalix
             }
             enemies[id] = null;
             enemies.RemoveAt(id);
-            this.idenemytargetlist.Remove(id);
+            this.idenemytargetlist.Remove(enemy.idserial);
         }
 
         private void SetExp(GameObject3D enemy)
@@ -5268,7 +5268,7 @@ namespace Zensalix
             }
             bulletenemies[id] = null;
             bulletenemies.RemoveAt(id);
-            this.idbullettargetlist.Remove(id);
+            this.idbullettargetlist.Remove(bullet.idserial);
         }
 
         private void SetRemovePBullet(GameObject bullet, int id)
@@ -5546,7 +5546,7 @@ namespace Zensalix
                             num = blocks.Count + num;
                         }
                         parent = blocks[num];
-                        player.SetLinkBox(parent, GameObject3D.Surface.TOP, false, false, false, false, false);
+                        player.SetLinkBox(parent, GameObject3D.Surface.top, false, false, false, false, false);
                     }
                     break;
                 case "phide":
@@ -5603,7 +5603,7 @@ namespace Zensalix
                             i++;
                             if ((object)parent != null)
                             {
-                                target.SetLinkBox(parent, GameObject3D.Surface.TOP, false, false, false, false, false);
+                                target.SetLinkBox(parent, GameObject3D.Surface.top, false, false, false, false, false);
                             }
                             this.SetPattern(target, strs[i++]);
                             target.radian.y = DX.PI_F / 2;
@@ -5741,7 +5741,7 @@ namespace Zensalix
                     
                         if ((object)parent != null)
                         {
-                            target.SetLinkBox(parent, GameObject3D.Surface.TOP, false, false, false, false, false);
+                            target.SetLinkBox(parent, GameObject3D.Surface.top, false, false, false, false, false);
                         }
                         if (strs[7] != "i0")
                         {
@@ -5840,11 +5840,11 @@ namespace Zensalix
                             dd = Common.GetCalc(strs[i++], k);
                             if (strs[i][0] == 'r')
                             {
-                                strs[i].Replace('r', '\0');
+                                strs[i] = strs[i].Replace("r", "");
                                 radx = Common.GetCalc(strs[i++], k);
-                                strs[i].Replace('r', '\0');
+                                strs[i] = strs[i].Replace("r", "");
                                 rady = Common.GetCalc(strs[i++], k);
-                                strs[i].Replace('r', '\0');
+                                strs[i] = strs[i].Replace("r", "");
                                 radz = Common.GetCalc(strs[i++], k);
                             }
                             else
@@ -5890,16 +5890,16 @@ namespace Zensalix
                             switch (strs[i++])
                             {
                                 case "left":
-                                    linksurface = GameObject3D.Surface.LEFT;
+                                    linksurface = GameObject3D.Surface.left;
                                     break;
                                 case "right":
-                                    linksurface = GameObject3D.Surface.RIGHT;
+                                    linksurface = GameObject3D.Surface.right;
                                     break;
                                 case "back":
-                                    linksurface = GameObject3D.Surface.BACK;
+                                    linksurface = GameObject3D.Surface.back;
                                     break;
                                 default:
-                                    linksurface = GameObject3D.Surface.TOP;
+                                    linksurface = GameObject3D.Surface.top;
                                     break;
                             }
                             #endregion リンク面

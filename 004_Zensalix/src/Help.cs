@@ -46,11 +46,11 @@ namespace Zensalix
                     // there.
                     helptitles = new string[][]{
                 new string[] { "",
-                    string.Format("{0}{1}{2}{3}:選択", Config.KEYNAMES[(int)Config.KEYSETS.UP], Config.KEYNAMES[(int)Config.KEYSETS.DOWN], Config.KEYNAMES[(int)Config.KEYSETS.LEFT], Config.KEYNAMES[(int)Config.KEYSETS.RIGHT])
+                    string.Format("{0}{1}{2}{3}:選択", Config.KEYNAMES[(int)Config.key.up], Config.KEYNAMES[(int)Config.key.down], Config.KEYNAMES[(int)Config.key.left], Config.KEYNAMES[(int)Config.key.right])
                     ,
-                    string.Format("{0}:決定", Config.KEYNAMES[(int)Config.KEYSETS.JUMP])
+                    string.Format("{0}:決定", Config.KEYNAMES[(int)Config.key.z])
                     ,
-                    string.Format("{0}:戻る", Config.KEYNAMES[(int)Config.KEYSETS.ESCAPE])
+                    string.Format("{0}:戻る", Config.KEYNAMES[(int)Config.key.x])
                 }};
                     break;
                 case Config.HELPTYPE.GAME:
@@ -68,32 +68,32 @@ namespace Zensalix
                     {
                         helptitles = new string[][]{
                 new string[] { "",
-                    string.Format("{0}{1}:移動", Config.KEYNAMES[(int)Config.KEYSETS.LEFT],Config.KEYNAMES[(int)Config.KEYSETS.RIGHT]),
-                    string.Format("{0}:迎撃", Config.KEYNAMES[(int)Config.KEYSETS.JUMP]),
-                    string.Format("{0}:連射", Config.KEYNAMES[(int)Config.KEYSETS.ATTACK]),
-                    string.Format("{0}:ジャンプ", Config.KEYNAMES[(int)Config.KEYSETS.ESCAPE]),
-                    string.Format("{0}:時間停止", Config.KEYNAMES[(int)Config.KEYSETS.TSTOP]),
-                    string.Format("{0}:開扉", Config.KEYNAMES[(int)Config.KEYSETS.UP]),
-                    string.Format("{0}:高台移動", Config.KEYNAMES[(int)Config.KEYSETS.DOWN]),
-                    string.Format("{0}:ポーズ", Config.KEYNAMES[(int)Config.KEYSETS.OP]),
+                    string.Format("{0}{1}:移動", Config.KEYNAMES[(int)Config.key.left],Config.KEYNAMES[(int)Config.key.right]),
+                    string.Format("{0}:迎撃", Config.KEYNAMES[(int)Config.key.z]),
+                    string.Format("{0}:連射", Config.KEYNAMES[(int)Config.key.c]),
+                    string.Format("{0}:ジャンプ", Config.KEYNAMES[(int)Config.key.x]),
+                    string.Format("{0}:時間停止", Config.KEYNAMES[(int)Config.key.shift]),
+                    string.Format("{0}:開扉", Config.KEYNAMES[(int)Config.key.up]),
+                    string.Format("{0}:高台移動", Config.KEYNAMES[(int)Config.key.down]),
+                    string.Format("{0}:ポーズ", Config.KEYNAMES[(int)Config.key.escape]),
                 }};
                         // Slot 5 is the time-stop key line. Its text depends on the selected
                         // character.
-                        if (Config.IsMami) helptitles[0][5] = string.Format("{0}:弾幕反射", Config.KEYNAMES[(int)Config.KEYSETS.TSTOP]);
-                        else helptitles[0][5] = string.Format("{0}:時間停止", Config.KEYNAMES[(int)Config.KEYSETS.TSTOP]);
+                        if (Config.IsMami) helptitles[0][5] = string.Format("{0}:弾幕反射", Config.KEYNAMES[(int)Config.key.shift]);
+                        else helptitles[0][5] = string.Format("{0}:時間停止", Config.KEYNAMES[(int)Config.key.shift]);
                     }
                     break;
                 case Config.HELPTYPE.END:
                     helptitles = new string[][]{
                 new string[] { "",
-                    string.Format("{0}{1}{2}{3}:選択", Config.KEYNAMES[(int)Config.KEYSETS.UP], Config.KEYNAMES[(int)Config.KEYSETS.DOWN], Config.KEYNAMES[(int)Config.KEYSETS.LEFT], Config.KEYNAMES[(int)Config.KEYSETS.RIGHT])
+                    string.Format("{0}{1}{2}{3}:選択", Config.KEYNAMES[(int)Config.key.up], Config.KEYNAMES[(int)Config.key.down], Config.KEYNAMES[(int)Config.key.left], Config.KEYNAMES[(int)Config.key.right])
                     ,
-                    string.Format("{0}:決定", Config.KEYNAMES[(int)Config.KEYSETS.JUMP])
+                    string.Format("{0}:決定", Config.KEYNAMES[(int)Config.key.z])
                     ,
-                    string.Format("{0}:スキップ", Config.KEYNAMES[(int)Config.KEYSETS.SKIP])
+                    string.Format("{0}:スキップ", Config.KEYNAMES[(int)Config.key.s])
                     ,
-                    string.Format("{0}/{1}:ポーズ解除", Config.KEYNAMES[(int)Config.KEYSETS.OP], Config.KEYNAMES[(int)Config.KEYSETS.ESCAPE]),
-                    string.Format("{0}:撮影", Config.KEYNAMES[(int)Config.KEYSETS.NUM]),
+                    string.Format("{0}/{1}:ポーズ解除", Config.KEYNAMES[(int)Config.key.escape], Config.KEYNAMES[(int)Config.key.x]),
+                    string.Format("{0}:撮影", Config.KEYNAMES[(int)Config.key.space]),
                 }};
                     break;
             }

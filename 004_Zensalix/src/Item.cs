@@ -1,4 +1,4 @@
-using DxLibWDotNet;
+using DxLibDLL;
 
 namespace Zensalix
 {

@@ -248,8 +248,9 @@ namespace Zensalix
                     case "mode":
                         Config.GMode = (Config.GAMEMODE)val;
                         // A mode change drops the rest of the script and returns at once, so later
-                        // fields in this row are not run.
-                        messagedatalist.Clear();
+                        // fields in this row are not run. The current row stays for the caller to
+                        // remove.
+                        messagedatalist.RemoveRange(1, messagedatalist.Count - 1);
                         return;
                     case "music":
                         DataSet.musichandle = DataSet.GetSound(val);
@@ -331,7 +332,7 @@ namespace Zensalix
                 // and floor name.
                 s[1] = s[1].Replace("mapfullname", DataSet.mapname + " " + DataSet.floorname);
             }
-            Help.SetHelp(Config.HELPTYPE.MESSAGE);
+            Help.SetHelp(Config.HELPTYPE.END);
             Config.IsMessage = true;
         }
         private static void RefreshMessage()
@@ -528,7 +529,7 @@ namespace Zensalix
         }
         public static void RunMessage()
         {
-            Help.SetHelp(Config.HELPTYPE.MESSAGE);
+            Help.SetHelp(Config.HELPTYPE.END);
             Config.IsMessage = true;
             RefreshMessage();
             //アニメーション

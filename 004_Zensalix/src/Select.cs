@@ -262,7 +262,7 @@ namespace Zensalix
 
             selectmode = Config.SELECTMODE.Title;
 
-            Help.SetHelp(Config.HELPTYPE.title);
+            Help.SetHelp(Config.HELPTYPE.TITLE);
             Message.InitMessage();
 
 
@@ -399,8 +399,9 @@ namespace Zensalix
             SetGauss();
 
             selectmode = Config.SELECTMODE.Pause;
+            Config.IsPause = true;
 
-            Help.SetHelp(Config.HELPTYPE.select);
+            Help.SetHelp(Config.HELPTYPE.END);
 
             isselectwindow = true;
             selectwindowstr = "　　　　　PAUSE\nゲームをつづけますか？";
@@ -441,7 +442,7 @@ namespace Zensalix
             SetGauss();
 
             selectmode = Config.SELECTMODE.Record;
-            Help.SetHelp(Config.HELPTYPE.select);
+            Help.SetHelp(Config.HELPTYPE.END);
 
             isselectwindow = true;
             selectwindowstr = "　　ステージクリア！！\nゲームをつづけますか？";
@@ -470,7 +471,7 @@ namespace Zensalix
             SetGauss();
 
             selectmode = Config.SELECTMODE.Gameover;
-            Help.SetHelp(Config.HELPTYPE.select);
+            Help.SetHelp(Config.HELPTYPE.END);
 
             isselectwindow = true;
             selectwindowstr = "　　　　　　　　GAME OVER\nステージの最初からやりなおしますか？";
@@ -509,7 +510,7 @@ namespace Zensalix
             SetGauss();
 
             selectmode = Config.SELECTMODE.LoadSave;
-            Help.SetHelp(Config.HELPTYPE.title);
+            Help.SetHelp(Config.HELPTYPE.TITLE);
 
             isselectwindow = false;
             // All slots start disabled and are enabled in the loop below, depending on whether the
@@ -688,7 +689,7 @@ namespace Zensalix
                 DataSet.mapfilename = Config.FILESTART;
                 Common.SetFadeOut();
                 Config.IsTurorial = true;
-                Config.GMode = Config.GAMEMODE.Select;
+                Config.GMode = Config.GAMEMODE.ACTION;
                 Config.IsSelect = false;
 
                 Common.SetDecide();
@@ -709,7 +710,7 @@ namespace Zensalix
                         DataSet.mapfilename = Config.FILESTART;
                         Common.SetFadeOut();
                         Config.IsTurorial = false;
-                        Config.GMode = Config.GAMEMODE.Select;
+                        Config.GMode = Config.GAMEMODE.ACTION;
                         Config.IsSelect = false;
                     }
                     else
@@ -851,7 +852,7 @@ namespace Zensalix
 
         static void RunTitleExit()
         {
-            Config.GMode = Config.GAMEMODE.Exit;
+            Config.GMode = Config.GAMEMODE.EXIT;
             Config.IsSelect = false;
             Common.SetDecide();
         }
@@ -1147,7 +1148,7 @@ namespace Zensalix
                             DataSet.mapfilename = Config.FILESTART;
                             Common.SetFadeOut();
                             Config.IsTurorial = false;
-                            Config.GMode = Config.GAMEMODE.Select;
+                            Config.GMode = Config.GAMEMODE.ACTION;
                             Config.IsSelect = false;
                             Common.SetDecide();
                         }
@@ -1158,12 +1159,13 @@ namespace Zensalix
                         if (Common.ShowCWSelectLoadData(idselect))
                         {
                             Config.IdSaveData = idselect;
+                            Config.IsContinue = true;
                             // The loaded game resumes on the map stored in that slot, so
                             // datas[idselect] must already have been filled by SetData.
                             DataSet.mapfilename = datas[idselect].mapfilename;
                             Common.SetFadeOut();
                             Config.IsTurorial = false;
-                            Config.GMode = Config.GAMEMODE.Select;
+                            Config.GMode = Config.GAMEMODE.ACTION;
                             Config.IsSelect = false;
                             Common.SetDecide();
                         }

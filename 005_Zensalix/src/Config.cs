@@ -24,26 +24,26 @@ namespace Zensalix
         public static LANGAGEMODE LANGMODE = LANGAGEMODE.ja;
         public enum GAMEMODE
         {
-            title,
-            opening,
-            action,
-            ending,
-            close,
+            TITLE,
+            START,
+            ACTION,
+            END,
+            EXIT,
             none
         }
 
         public static int MODE = 0;
         public enum HELPTYPE
         {
-            title,
-            action,
-            menu
+            TITLE,
+            GAME,
+            END
         }
 
         public static int MODEPRE = 0;
         public const string COPYRRIGHT = "Presented by Example Studio 2006-2019";
         public const string URL = "https://social.example/examplestudio";
-        public static GAMEMODE GMode = GAMEMODE.title;
+        public static GAMEMODE GMode = GAMEMODE.TITLE;
         public static GAMEMODE GModePre = GAMEMODE.none;
 
         public static bool IsLoop = true;
@@ -68,11 +68,11 @@ namespace Zensalix
 
         public enum SELECTMODE
         {
-            title,
-            pause,
-            record,
-            gameover,
-            load,
+            Title,
+            Pause,
+            Record,
+            Gameover,
+            LoadSave,
             /// <summary>
             /// Explicit -1 keeps "none" outside the 0-based range of the other modes.
             /// </summary>
@@ -164,6 +164,10 @@ namespace Zensalix
         public static string[] KEYMEANS = { "開扉", "右移動", "高台移動", "左移動", "迎撃／会話進行","ジャンプ／キャンセル", "連射", "会話スキップ", "時間停止","ポーズ","撮影","振動" };
 
         public static int[] KEYCODES = new int[(int)key.length];
+        /// <summary>
+        /// DrawGraph の透過フラグ
+        /// </summary>
+        public const int TRANS = DX.TRUE;
 
 
         public enum CUBETYPE
