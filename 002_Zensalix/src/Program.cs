@@ -15,6 +15,16 @@ namespace Zensalix {
             DX.SetDXArchiveExtension(Config.PSEXT);
             DX.SetDXArchiveKeyString(Config.PS);
 
+            // combine padx1 padx2 pady1 pady2: _in の画像を横一列に連結して _out/output.png へ
+            if (args.Length == 5 && args[0] == "combine")
+            {
+                DataSet.InitSystemData();
+                Common.InitDX();
+                ImageCombine.SetCombine(int.Parse(args[1]), int.Parse(args[2]), int.Parse(args[3]), int.Parse(args[4]));
+                DX.DxLib_End();
+                return;
+            }
+
             new MainProcess().Run();
 
         }

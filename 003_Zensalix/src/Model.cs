@@ -165,7 +165,8 @@ namespace Zensalix
             localposmax = modelset.localposmax;
             localposmin = modelset.localposmin;
             idanime = -1;
-            idgraphdata = modelset.idmodel.ToString();
+            // The map file holds the 1-based id that DataSet.GetModel takes.
+            idgraphdata = (modelset.idmodel + 1).ToString();
             // There is one flag per mesh, all false at first; a flag marks a mesh hidden through
             // SetMeshVisible.
             isnotmesh = new bool[DX.MV1GetMeshNum(modelhandle)];

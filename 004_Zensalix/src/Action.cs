@@ -470,12 +470,6 @@ namespace Zensalix
                     else
                     {
                         totaltime = 0;
-                        if (this.issavestart)
-                        {
-                            this.status.Seed = 0;
-                            DataSet.mapcontext = "clear";
-                            this.SaveData();
-                        }
                     }
                 }
             }
@@ -542,6 +536,13 @@ namespace Zensalix
             {
                 this.status = new Status(8, 8, 1000, 1000);
                 this.status.SetVisible(true);
+                // The new game's slot is written once its status is made.
+                if (this.issavestart)
+                {
+                    this.status.Seed = 0;
+                    DataSet.mapcontext = "clear";
+                    this.SaveData();
+                }
             }
             DataSet.mapfilenamepre = DataSet.mapfilename;
 
@@ -1555,6 +1556,7 @@ namespace Zensalix
                             this.SetDamageEnemy(bullet, target);
                             this.SetEffect(bullet, DataSet.GetGHGunHit2(), this.effects, 0);
                             this.SetRemoveEBullet(bullet, j, false);
+                            this.status.shootbullet++;
                             DataSet.SetSEGunHit();
                         }
                     }
@@ -1710,6 +1712,7 @@ namespace Zensalix
                                 {
                                     this.SetFireWork(target);
                                     this.SetRemoveEBullet(target, j, false);
+                                    this.status.shootbullet++;
                                     DataSet.SetSEGunHit();
                                     isremove = true;
                                     break;
@@ -2336,6 +2339,14 @@ namespace Zensalix
                             continue;
                         }
                     }
+                }
+                // デバッグ: M でマップエディタ(Q:終了)
+                if (Config.IsDebug && Config.IsAction && DX.CheckHitKey(DX.KEY_INPUT_M) == 1)
+                {
+                    EditorMap editormap = new EditorMap();
+                    editormap.SetObjects(player, blocks, decos, enemies, events);
+                    while (DX.ProcessMessage() == 0 && editormap.Run()) { }
+                    editormap.Dispose();
                 }
                 if (Common.IsKeyHitSPACE)
                 {
@@ -4617,6 +4628,7 @@ namespace Zensalix
             {
                 this.nodamagetimer.Start();
                 this.life -= damage;
+                this.status.hit++;
                 if (Config.IsImokon)
                 {
                     DataSet.SetSEDamage();
@@ -4644,6 +4656,7 @@ namespace Zensalix
             // recursively.
             if (enemy.life <= 0)
             {
+                if (target.type != GameObject.objtype.bullet) this.status.shootenemy++;
                 enemy.life = 0;
                 enemy.SetOut(bullet);
                 this.SetOutEnemyCh(enemy, bullet);
@@ -4690,6 +4703,7 @@ namespace Zensalix
         private void SetEnemy(GameObject3D target)
         {
             enemies.Add(target);
+            this.status.appearenemy++;
         }
         private void SetNUmeric(string text, DX.VECTOR vpos, uint color, int timer)
         {
@@ -4857,6 +4871,7 @@ namespace Zensalix
                 bullet.soundhandle = seend;
             }
             bullets.Add(bullet);
+            if (bullets == this.bulletenemies) this.status.appearbullet++;
             if (sestart == -1)
             {
                 DataSet.SetSEGun();

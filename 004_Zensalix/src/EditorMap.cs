@@ -795,8 +795,16 @@ namespace Zensalix {
             }
         }
         public bool Run() {
-            // This is a stub that always returns false, so it runs none of the editor steps.
-            return false;
+            RunPre();
+            RunInput();
+            DrawObjects();
+            DrawCells();
+            DrawSelects();
+            DrawSpace();
+            DrawHelp();
+            Draw();
+            // Q or E ends the editor.
+            return RunAfter();
         }
 
         ///// Draw /////
@@ -1195,7 +1203,7 @@ namespace Zensalix {
                 SetObject(ev, "v");
             }
             foreach (var enemy in enemies) {
-                SetObject(enemy, "enemy");
+                SetObject(enemy, enemy is Model ? "Enemy" : "enemy");
             }
             SetObject(player, "player");
         }
