@@ -514,6 +514,11 @@ namespace Zensalix
             vcameraradianpre = player.radian.y;
             player.isnocamera = true;
             player.isrightpre = player.isright;
+            // A new game's status is made before the map rows, which set its name and condition.
+            if (!Config.IsTurorial && DataSet.IsStartGame)
+            {
+                this.status = new Status(8, 8, 1000, 1000);
+            }
             this.status.SetVisible(true);
             this.status.SetClearCondition("");
 
@@ -534,8 +539,6 @@ namespace Zensalix
             }
             else if (DataSet.IsStartGame)
             {
-                this.status = new Status(8, 8, 1000, 1000);
-                this.status.SetVisible(true);
                 // The new game's slot is written once its status is made.
                 if (this.issavestart)
                 {
