@@ -64,7 +64,8 @@ namespace Zensalix.Tests
             answers.Enqueue(f =>
             {
                 if (!f.Modal) return false;
-                Asked.Add(string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)));
+                FieldInfo text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                Asked.Add((text == null ? "" : text.GetValue(f) + " ") + string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)));
                 f.DialogResult = result;
                 return true;
             });
