@@ -4,7 +4,6 @@
 // line per frame) and each frame's drawn texts and started sounds are written to standard output.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -83,7 +82,6 @@ namespace DxLibDLL
         }
 
         private static readonly Random random = new Random();
-        private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static int nextHandle = 1;
         private static readonly Dictionary<int, int[]> graphs = new Dictionary<int, int[]>();
         private static readonly Dictionary<int, Sound> sounds = new Dictionary<int, Sound>();
@@ -254,7 +252,6 @@ namespace DxLibDLL
         public static int DxLib_End() { return 0; }
         public static int SetWindowUserCloseEnableFlag(int flag) { return 0; }
         public static int SetMouseDispFlag(int flag) { return 0; }
-        public static int GetNowCount() { return (int)clock.ElapsedMilliseconds; }
         public static int SetWindowSize(int width, int height) { return 0; }
         public static int SetAlwaysRunFlag(int flag) { return 0; }
 
@@ -441,7 +438,7 @@ namespace DxLibDLL
 
         public static int MakeScreen(int sizeX, int sizeY, int useAlphaChannel = FALSE) { return AddHandle(graphs, new[] { sizeX, sizeY }); }
 
-        // Reads the pixel size from a PNG header or a JPEG SOF0/SOF1/SOF2 segment; other formats are 0x0.
+        // Reads the pixel size from a PNG header; other formats are 0x0.
         public static int LoadGraph(string fileName)
         {
             if (!File.Exists(fileName))
@@ -454,21 +451,6 @@ namespace DxLibDLL
             {
                 w = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
                 h = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
-            }
-            else if (b.Length >= 4 && b[0] == 0xFF && b[1] == 0xD8)
-            {
-                // Walk the segments up to the first SOF0/SOF1/SOF2 frame header.
-                int i = 2;
-                while (i + 8 < b.Length && !(b[i] == 0xFF && b[i + 1] >= 0xC0 && b[i + 1] <= 0xC2))
-                {
-                    bool single = b[i] != 0xFF || b[i + 1] == 0xFF || b[i + 1] <= 0x01 || (b[i + 1] >= 0xD0 && b[i + 1] <= 0xD9);
-                    i += single ? 1 : 2 + ((b[i + 2] << 8) | b[i + 3]);
-                }
-                if (i + 8 < b.Length)
-                {
-                    h = (b[i + 5] << 8) | b[i + 6];
-                    w = (b[i + 7] << 8) | b[i + 8];
-                }
             }
             return AddHandle(graphs, new[] { w, h });
         }
