@@ -452,12 +452,14 @@ namespace Zensalix
 
         /// <summary>
         /// タイトルへ戻る。Action.Run sees the mode change and runs Select.InitTitle; the map name is
-        /// cleared or the title would go straight back into play.
+        /// cleared or the title would go straight back into play, and the demo count restarts, as a
+        /// stage leaves it at 0 (due) and the pause, record and game-over screens would start the demo.
         /// </summary>
         public static void SetModeTitle()
         {
             Config.GMode = Config.GAMEMODE.TITLE;
             DataSet.mapfilename = "";
+            Config.demotimer.StartNotZero();
             Config.IsDemo = false;
             Config.IsPause = false;
             Config.IsRecord = false;
