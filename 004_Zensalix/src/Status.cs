@@ -346,7 +346,7 @@ namespace Zensalix
 
 		//ランクを求める比率を格納した配列
 		private float[][] rankrates =
-		{ new float[5],
+		{ new float[] {0.7f,0.5f,0.3f,0.1f,0.0f},
 			new float[] {0.7f,0.5f,0.3f,0.1f,0.0f},
 			new float[] {0.7f,0.5f,0.3f,0.1f,0.0f},
 			new float[] {0.7f,0.5f,0.3f,0.1f,0.0f},
