@@ -845,8 +845,15 @@ namespace Zensalix
         {
             if (Common.ShowCWWeb())
             {
-                Process.Start(
-                    "https://twitter.com/example_account");
+                try
+                {
+                    Process.Start(
+                        "https://twitter.com/example_account");
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    //ブラウザがない
+                }
             }
         }
 
