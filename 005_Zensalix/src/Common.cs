@@ -459,6 +459,7 @@ namespace Zensalix
             Config.GMode = Config.GAMEMODE.TITLE;
             DataSet.mapfilename = "";
             Config.IsDemo = false;
+            Config.IsMessage = false;
             Config.IsPause = false;
             Config.IsRecord = false;
             Config.IsGameover = false;
