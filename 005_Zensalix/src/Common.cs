@@ -461,6 +461,7 @@ namespace Zensalix
             DataSet.mapfilename = "";
             Config.demotimer.StartNotZero();
             Config.IsDemo = false;
+            Config.IsMessage = false;
             Config.IsPause = false;
             Config.IsRecord = false;
             Config.IsGameover = false;
