@@ -845,15 +845,8 @@ namespace Zensalix
         {
             if (Common.ShowCWWeb())
             {
-                try
-                {
-                    Process.Start(
-                        "https://twitter.com/example_account");
-                }
-                catch (System.ComponentModel.Win32Exception)
-                {
-                    //ブラウザがない
-                }
+                Process.Start(
+                    "https://twitter.com/example_account");
             }
         }
 
