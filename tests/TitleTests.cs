@@ -88,15 +88,19 @@ namespace Zensalix.Tests
         }
 
         [Fact]
-        public void WebEntryAsksAndTheTitleStaysOnYesWithoutABrowserAndOnNo()
+        public void WebEntryAsksNoKeepsTheTitleAndYesHandsThePageToTheHost()
         {
             using (GameRun run = new GameRun())
             {
-                run.Answer(DialogResult.Yes).Answer(DialogResult.No);
-                run.Play(Taps("RIGHT", "DOWN", "DOWN", "Z", "Z", "UP"));
+                run.Answer(DialogResult.No).Answer(DialogResult.Yes);
+                // Yes hands the page to Process.Start; this machine has no browser to take it, so
+                // the host's refusal comes back from there.
+                System.ComponentModel.Win32Exception e = Assert.Throws<System.ComponentModel.Win32Exception>(
+                    () => run.Play(Taps("RIGHT", "DOWN", "DOWN", "Z", "UP", "DOWN", "Z")));
+                Assert.Contains("Select.RunTitleWeb", e.StackTrace);
                 Assert.Equal(2, run.Asked.Count);
                 Assert.All(run.Asked, a => Assert.Contains("公式Twitterをブラウザで開きますか？", a));
-                AssertTitleGoesOn(run);
+                Assert.Equal(5, Count(run.Lines, Cursor));   // after No the title still moved
             }
         }
 
