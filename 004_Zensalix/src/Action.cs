@@ -1670,7 +1670,7 @@ namespace Zensalix
                     {
                         // When the homed object no longer exists, the bullet drops the target and
                         // goes back to its earlier velocity.
-                        if (enemies.IndexOf((GameObject3D)bullet.objtarget) < 0 && bulletenemies.IndexOf(bullet.objtarget) < 0)
+                        if (enemies.IndexOf(bullet.objtarget as GameObject3D) < 0 && bulletenemies.IndexOf(bullet.objtarget) < 0)
                         {
                             bullet.objtarget = null;
                             bullet.velocity = bullet.velocitypre;
