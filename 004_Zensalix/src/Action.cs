@@ -2136,7 +2136,7 @@ namespace Zensalix
                 }
                 if (Config.IsSound)
                 {
-                    DX.ChangeVolumeSoundMem(DataSet.musicvolume, DataSet.musichandle);
+                    DX.ChangeVolumeSoundMem(DataSet.musicvolume, DataSet.musichandlepre);
                 }
                 else
                 {
