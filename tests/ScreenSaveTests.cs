@@ -98,9 +98,9 @@ namespace Zensalix.Tests
             {
                 // Shoot the tutorial's enemies and their bullets, run to the door, up into the exit map.
                 run.More(Enumerable.Repeat(new[] { "Z", "*9" }, 10).SelectMany(k => k).ToArray());
-                run.More("RIGHT", "", "RIGHT*250", "*5", "UP", "*80");
+                run.More("RIGHT", "", "RIGHT*150", "X RIGHT", "RIGHT*100", "*5", "UP", "*80");
                 Assert.Equal("tutorial2.txt", DataSet.mapfilename);
-                run.More("RIGHT*46", "*50", "S", "*60", "RIGHT*80", "*60");
+                run.More("*30", "RIGHT*100", "*50", "S", "*60", "RIGHT*80", "*60");
 
                 Status st = run.Get<Status>("status");
                 Assert.True(st.shootenemy >= 1 && st.appearenemy > st.shootenemy, st.shootenemy + "/" + st.appearenemy);
