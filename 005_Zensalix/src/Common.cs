@@ -65,7 +65,6 @@ namespace Zensalix
                 iskeyhitspres[i] = iskeyhits[i];
                 iskeyhits[i] = ishit && !iskeylocks[i];
             }
-            Config.IsSelectPre = Config.IsSelect;
         }
 
         public static void SetClearGC()
@@ -181,12 +180,11 @@ namespace Zensalix
             List<string[]> list = new List<string[]>();
             foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
             {
-                string s = line.TrimEnd('\r');
-                if (s.Trim().Length == 0)
+                if (line.Trim().Length == 0)
                 {
                     continue;
                 }
-                list.Add(s.Split('\t'));
+                list.Add(line.Split('\t'));
             }
             return list;
         }
