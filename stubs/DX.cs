@@ -568,6 +568,7 @@ namespace DxLibDLL
         public static int DrawStringFToHandle(float x, float y, string str, uint color, int fontHandle, uint edgeColor = 0) { return RecordText(str); }
 
         public static int CreateFontToHandle(string fontName, int size, int thick, int fontType) { return AddHandle(fonts, size); }
+        public static int DeleteFontToHandle(int fontHandle) { return fonts.Remove(fontHandle) ? 0 : -1; }
 
         // A full-width character is one font size wide, any other half; lines are '\n'-separated and
         // the width is that of the widest line.

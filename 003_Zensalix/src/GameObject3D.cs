@@ -683,10 +683,10 @@ namespace Zensalix
             {
                 SetPositionOverLine();
             }
-            // When rotation has not changed, all points are shifted by the movement since the last
-            // refresh, measured from posc; otherwise they are rebuilt from basepositions and
-            // rotated around Y and then Z.
-            if (radian.y == radianpre.y)
+            // When neither the Y nor the Z rotation has changed, all points are shifted by the
+            // movement since the last refresh, measured from posc; otherwise they are rebuilt from
+            // basepositions and rotated around Y and then Z.
+            if (radian.y == radianpre.y && radian.z == radianpre.z)
             {
                 if (this.IsNotChangePosition)
                 {
@@ -839,7 +839,7 @@ namespace Zensalix
                 }
                 else
                 {
-                    if (objparent.positionpres.Count > 2)
+                    if (objparent.positionpres.Count >= 2)
                     {
                         DX.VECTOR r = DX.VSub(objparent.position, objparent.positionpres[objparent.positionpres.Count - 2]);
                         this.position = DX.VAdd(this.position, r);

@@ -102,13 +102,12 @@ namespace Zensalix
         /// <param name="scale">大きさ</param>
         public void SetScale(float scale)
         {
-            this.scale = scale;
-            // Width and Height are multiplied in place, so each call builds on the previous size
-            // while the draw scale is replaced. Calling with 2 and then 3 gives six times the
-            // frame width, drawn at scale 3.
-            Width *= scale;
-            Height *= scale;
+            // Width and Height are taken back to the frame size before the new scale is applied,
+            // so calling with 2 and then 3 gives three times the frame width, drawn at scale 3.
+            Width = Width / this.scale * scale;
+            Height = Height / this.scale * scale;
             radius = Width / 2;
+            this.scale = scale;
         }
         /// <summary>
         /// 実行

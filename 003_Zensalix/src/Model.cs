@@ -22,7 +22,7 @@ namespace Zensalix
         /// <summary>
         /// 現在のアニメーションID
         /// </summary>
-        private int idattachindex;
+        private int idattachindex = -1;
         /// <summary>
         /// アタッチのアニメーションインデックス
         /// </summary>

@@ -404,8 +404,8 @@ namespace Zensalix
         /// </summary>
         private void RefreshUV()
         {
-            // Tiled axes multiply the current UVs by size over texture size: a width of 256 on a
-            // 64-wide texture gives 4 repeats.
+            // Tiled axes take the template UVs times size over texture size: a width of 256 on a
+            // 64-wide texture gives 4 repeats, however often this runs.
             if (IsTexLoopU || IsTexLoopV)
             {
                 float tw, th;//テクスチャ自体のサイズ
@@ -417,11 +417,11 @@ namespace Zensalix
                 {
                     if (IsTexLoopU)
                     {
-                        vertexes[i].u *= valueu;
+                        vertexes[i].u = Config.VERTEXBASE[i].u * valueu;
                     }
                     if (IsTexLoopV)
                     {
-                        vertexes[i].v *= valuev;
+                        vertexes[i].v = Config.VERTEXBASE[i].v * valuev;
                     }
                 }
             }

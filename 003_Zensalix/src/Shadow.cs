@@ -56,11 +56,14 @@ namespace Zensalix
             vertexes[3].pos = host.pos1;
             vertexes[4].pos = host.pos4;
             vertexes[5].pos = host.pos5;
-            // Only the pos1 and pos5 corners are raised; pos0 and pos4 stay at the host's corners.
+            // All four corners are raised by the same height, so the shadow lies flat at the top.
             // The triangles are pos0-pos1-pos4 and pos1-pos4-pos5, in VERTEXBASE order, so its UVs
             // still apply.
+            vertexes[0].pos.y += pos.y;
             vertexes[1].pos.y += pos.y;
+            vertexes[2].pos.y += pos.y;
             vertexes[3].pos.y += pos.y;
+            vertexes[4].pos.y += pos.y;
             vertexes[5].pos.y += pos.y;
         }
         /// <summary>

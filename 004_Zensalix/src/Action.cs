@@ -1204,16 +1204,11 @@ namespace Zensalix
                         continue;
                     }
                     // After a removal the index is stepped back so the element that moved into
-                    // slot i is not skipped. It is clamped to 0, so when the first element is
-                    // removed the new first element is skipped for this frame.
+                    // slot i is not skipped, also when the first element is removed.
                     if (enemy.isdelete)
                     {
                         this.SetRemoveEnemy(enemy, i);
                         i--;
-                        if(i<0)
-                        {
-                            i = 0;
-                        }
                     }
                     else
                     {
@@ -1250,6 +1245,7 @@ namespace Zensalix
                             if (enemy.Y <= dangery)
                             {
                                 this.SetRemoveEnemy(enemy, i);
+                                i--;
                                 continue;
                             }
                         }
@@ -2359,7 +2355,6 @@ namespace Zensalix
                         if (Config.ScreenShotCount < Config.ScreenShotCountMax)
                         {
                             SetScreenShot();
-                            Config.ScreenShotCount = 0;
                         }
                     }
                 }
@@ -3943,7 +3938,8 @@ namespace Zensalix
             else
             {
                 // Yaw is normalised to 0..2π. When it differs from the previous yaw by more than
-                // π, the previous value is mirrored so the turn is measured the short way round.
+                // π, the previous value is shifted by 2π so the turn is measured the short way
+                // round.
                 while (true)
                 {
                     wwkradian %= DX.PI_F * 2;
@@ -3953,7 +3949,7 @@ namespace Zensalix
                     {
                         if (wwkradian < vcameraradianpre)
                         {
-                            vcameraradianpre = DX.PI_F * 2 - vcameraradianpre;
+                            vcameraradianpre = vcameraradianpre - DX.PI_F * 2;
                         }
                         else if (wwkradian > vcameraradianpre)
                         {
@@ -5247,7 +5243,7 @@ namespace Zensalix
 
                 // Ball size grows with exp per ball. For example, 100 exp in 2 balls gives 0.2 +
                 // 0.8 × 0.5 = 0.6.
-                scale = scalemin + (1f - scalemin) * ((float)exp / balls / expperball);
+                scale = scalemin + (1f - scalemin) * ((float)exp / expperball);
                 for (int i = 0; i < balls; i++)
                 {
                     vpos = enemy.position;

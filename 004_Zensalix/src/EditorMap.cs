@@ -259,7 +259,10 @@ namespace Zensalix {
         private void RunInput() {
             selecttimer.Run();
             if(DX.CheckHitKey(DX.KEY_INPUT_0) == 1) {
-                System.Diagnostics.Process.Start(Config.DIRMAP + DataSet.mapfilename);
+                if (keytimer.IsZero) {
+                    System.Diagnostics.Process.Start(Config.DIRMAP + DataSet.mapfilename);
+                    keytimer.Start();
+                }
             }
             float speed;
             // Holding Ctrl moves the selected object by one whole cell instead of moving the
@@ -525,6 +528,10 @@ namespace Zensalix {
             foreach (var block in blocks) {
                 block.RefreshCamera();
                 block.Draw();
+            }
+            foreach (var obstacle in obstacles) {
+                obstacle.RefreshCamera();
+                obstacle.Draw();
             }
             foreach (var deco in decos) {
                 deco.RefreshCamera();
@@ -1434,6 +1441,9 @@ namespace Zensalix {
             Config.WIDTH = widthpre;
             Config.HEIGHT = heightpre;
             DX.SetWindowSize(Config.WIDTH, Config.HEIGHT);
+            for(int i = 0; i < schandle.Length; i++) {
+                DX.DeleteGraph(schandle[i]);
+            }
         }
     }
 }

@@ -19,6 +19,7 @@ namespace Zensalix
             roletimer.Start();
             idrole = 0;
             isend = false;
+            DX.DeleteFontToHandle(font);
             font = DX.CreateFontToHandle("Meiryo UI", 40, Config.FONTTHICK, DX.DX_FONTTYPE_ANTIALIASING_EDGE_4X4);
             Config.IsAction = false;
             Config.IsHelp = false;

@@ -61,6 +61,7 @@ namespace Zensalix
             };
             ghendingblock = DataSet.GetGraph(113)[0];
             idendingname = 0;
+            endingtimer1 = 0; endingtimer2 = 0; endingtimer3 = 0;
         }
 
         public static void RunEnding()
@@ -153,7 +154,8 @@ namespace Zensalix
             }
             else if (endingtimer3 <= endingtimer3max)
             {
-                // The final pair stays on screen until any key is hit. Its timers are never reset.
+                // The final pair stays on screen until any key is hit. Its timers are reset only by
+                // the next InitEnding.
                 if (idendingname >= endingrolenames.Length - 2)
                 {
                     if (Common.IsKeyHitAny)

@@ -48,7 +48,7 @@ namespace Zensalix
             switch (e.KeyCode)
             {
                 case Keys.Tab: this.button_main.Focus(); break;
-                case Keys.Return: this.button_main.Focus(); this.Decide(); break;
+                case Keys.Return: this.button_main.Focus(); if (this.button_main.Enabled) { this.Decide(); } break;
             }
         }
 

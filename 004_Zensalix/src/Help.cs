@@ -167,7 +167,7 @@ namespace Zensalix
                 for (int i = 1; i < helptitles[0].Length; i++)
                 {
                     if(!Config.IsForceTStop)
-                        if (thelp == Config.HELPTYPE.GAME && i == 5) continue;//時間停止が解禁されていない場合時間停止の項目をスキップ
+                        if (thelp == Config.HELPTYPE.GAME && i == 5 && !Config.IsImokon) continue;//時間停止が解禁されていない場合時間停止の項目をスキップ(いもこんの5は開扉)
                     uint helpcolor;
                     // An entry whose key is pressed this frame is drawn in the bold colour.
                     if (bools[i - 1])

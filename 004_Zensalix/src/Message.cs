@@ -84,6 +84,10 @@ namespace Zensalix
             ghwindowname = DataSet.GetGHNWindow();
             if (Config.IsImokon) { SetMessageY(0); } else{SetMessageY(1);}
             ghmessageback = -1;
+            // A faded portrait is a graph of its own, so it is deleted before the handle is dropped.
+            if (ischarablendleft) { DX.DeleteGraph(ghmessagecharaleft[0]); }
+            if (ischarablendright) { DX.DeleteGraph(ghmessagechararight[0]); }
+            ischarablendleft = false; ischarablendright = false;
             ghmessagecharaleft[0] = -1; ghmessagecharaleft[1] = -1;
             ghmessagechararight[0] = -1; ghmessagechararight[1] = -1;
             // Non-null only after a previous init, so the first call skips clearing.
@@ -464,8 +468,9 @@ namespace Zensalix
             // Control codes are a backslash plus one word character, and several may sit back to
             // back, so the loop consumes every code at the cursor before any visible text is
             // taken. Each code closes the current run by fixing its right edge to the measured
-            // text width, then starts a new run.
-            while (messagetextfull[idmessagetextend].Equals('\\'))
+            // text width, then starts a new run. A code at the end of the line leaves the cursor
+            // at the text length, which ends the line.
+            while (idmessagetextend < messagetextfull.Length && messagetextfull[idmessagetextend].Equals('\\'))
             {
                 Moji moji = messagemojilist[messagemojilist.Count-1];
                 int sx = 0, sy = 0;
@@ -515,7 +520,7 @@ namespace Zensalix
                 }
                 messagemojilist.Add(moji);
             }
-            if (messagewaittimermax == 0)
+            if (messagewaittimermax == 0 && idmessagetextend < messagetextfull.Length)
             {
                 // Only reached when no pause was added by a code; the current run's text grows to
                 // cover from its start index through the cursor, and the cursor advances one

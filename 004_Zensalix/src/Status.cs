@@ -226,8 +226,8 @@ namespace Zensalix
 			get
 			{ return exp; }
 			// Leftover experience carries over. For example, with exp 250 and expnext 100 the loop
-			// raises the level once and leaves exp at 50. Because expnext is not changed here, a
-			// large gain can pass through the loop once per level.
+			// raises the level twice and leaves exp at 50. Because expnext is not changed here, a
+			// large gain passes through the loop once per level.
 			set
 			{
 				exp = value;
@@ -241,7 +241,7 @@ namespace Zensalix
 						lifemax += 5;	//体力を５上げる
 
 						//次のレベルまでの経過値を足りた分上げる
-						exp %= expnext;
+						exp -= expnext;
 
 					}
 					else {	//もみ用

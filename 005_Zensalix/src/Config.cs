@@ -456,8 +456,10 @@ namespace Zensalix
             }
             else
             {
-                // With no key file, the defaults are written out so the next start finds one.
+                // With no key file, the defaults are written out so the next start finds one, and
+                // the shock setting is taken from them as it would be read back.
                 Common.SetFileKeyConfig(KEYNAMES_DEF);
+                IsShock = KEYNAMES_DEF[KEYNAMES_DEF.Length-1] == "true";
             }
             // This runs after KEYNAMES is filled so the codes are derived from the loaded or
             // default names.

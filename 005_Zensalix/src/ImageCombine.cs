@@ -19,6 +19,12 @@ namespace Zensalix
 		
 			int iindex = filena.Length;
 			
+			// An empty input folder has nothing to lay side by side: it is told, and nothing is written.
+			if(iindex == 0) {
+				Common.ShowConfirmWindow("画像連結", "_in フォルダーに画像がありません。", false);
+				return;
+			}
+			
 			int[] inputhandles = new int[iindex];
 			
 			for(int j = 0; j < iindex; j++) {
@@ -27,7 +33,6 @@ namespace Zensalix
 			
 			int w, h;
 			
-			// An empty input folder throws here.
 			DX.GetGraphSize(inputhandles[0], out w, out h);
         	
 			// 中心と位置調整
