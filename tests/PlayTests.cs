@@ -372,6 +372,57 @@ namespace Zensalix.Tests
             }
         }
 
+        [Fact]
+        public void ATiledDecoLinkedToABlockRepeatsItsTextureAlongTheBlocksEdge()
+        {
+            using (GameRun run = new GameRun())
+            {
+                // A 100x50 deco, tiled across, linked to the back of ground1 (2000 wide).
+                File.AppendAllText(Path.Combine(run.Dir, "map", "tutorial1.txt"), "deco\t0\t0\t0\t100\t50\t0\t0\t0\t0\t1\tt\tf\t0\tback\tf\t0\twall\t1\n");
+                run.Answer(DialogResult.Yes);
+                run.Play("*50", "Z", "*80", "S", "*5");
+                Plane wall = (Plane)run.Get<List<GameObject3D>>("decos").Single(d => d.name == "wall");
+                float tw, th;
+                DxLibDLL.DX.GetGraphSizeF(wall.grahandle, out tw, out th);
+                DxLibDLL.DX.VERTEX3D[] vertexes = (DxLibDLL.DX.VERTEX3D[])typeof(Plane).GetField("vertexes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wall);
+                Assert.Equal(2000 / tw, vertexes[1].u, 3);
+                Assert.Equal(1f, vertexes[0].v);
+            }
+        }
+
+        [Fact]
+        public void OnASlopeThePlayersShadowLiesFlatAboveItsFeet()
+        {
+            using (GameRun run = new GameRun())
+            {
+                // ground1 turned 0.2 rad about z: the player lands on the slope.
+                string map = Path.Combine(run.Dir, "map", "tutorial1.txt");
+                File.WriteAllText(map, File.ReadAllText(map).Replace("200\t200\t0\t0\t0\t1\tf\tf\tn\ttop\tf\t0\tground1", "200\t200\tr0\tr0\tr0.2\t1\tf\tf\tn\ttop\tf\t0\tground1"));
+                run.Answer(DialogResult.Yes);
+                run.Play("*50", "Z", "*80", "S", "*60");
+                Assert.Equal("ground1", Player(run).overobject.name);
+                object shadow = typeof(Box).GetField("shadow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Player(run));
+                DxLibDLL.DX.VERTEX3D[] vertexes = (DxLibDLL.DX.VERTEX3D[])typeof(Shadow).GetField("vertexes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shadow);
+                // All corners are raised alike: one height, above the feet.
+                float y = Assert.Single(vertexes.Select(v => v.pos.y).Distinct());
+                Assert.True(y > Player(run).pos0.y);
+            }
+        }
+
+        [Fact]
+        public void ARowEndingInAControlCodeEndsThereAndZGoesOnToTheNext()
+        {
+            using (GameRun run = new GameRun())
+            {
+                File.WriteAllText(Path.Combine(run.Dir, "message", "tut_talk1.txt"), "ほむら\tいち\\n\t\t\t\nまどか\tに\\w\t\t\t\nほむら\t……\t\t\t\n");
+                run.Answer(DialogResult.Yes);
+                run.Play("*50", "Z", "*70");
+                Assert.Contains("ほむら | いち", Last(run));
+                run.More("Z", "*50");
+                Assert.Contains("まどか | に", Last(run));
+            }
+        }
+
         [Theory]
         [InlineData("Z")]
         [InlineData("S")]

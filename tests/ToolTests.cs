@@ -282,5 +282,19 @@ namespace Zensalix.Tests
                 Assert.Equal(52, (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23]);
             }
         }
+
+        [Fact]
+        public void CombineWithAnEmptyInFolderTellsSoAndWritesNothing()
+        {
+            using (GameRun run = new GameRun())
+            {
+                Directory.CreateDirectory(Path.Combine(run.Dir, "_in"));
+                Directory.CreateDirectory(Path.Combine(run.Dir, "_out"));
+                run.Answer(DialogResult.OK);
+                Program.Main(new[] { "combine", "0", "0", "0", "0" });
+                Assert.Contains(run.Asked, a => a.Contains("_in フォルダーに画像がありません。"));
+                Assert.False(File.Exists(Path.Combine(run.Dir, "_out", "output.png")));
+            }
+        }
     }
 }
